@@ -59,6 +59,28 @@ namespace Tests
             Assert.Empty(file.ContentArray[3].TheSubs);
         }
 
+        static StructItem Struct(string kind, int statCount, Action<BinaryWriter> write)
+        {
+            var header = new System.ComponentModel.BindingList<HeaderItem> { new HeaderItem(kind, 0), new HeaderItem("Name", 0), new HeaderItem("StrProperty", 0) };
+            var ms = new MemoryStream();
+            write(new BinaryWriter(ms));
+            ms.Position = 0;
+            return new StructItem(0, new BinaryReader(ms), header, 1000, 0, 0, statCount);
+        }
+
+        [Fact]
+        public void EachCurveKeyCountsAndATruncatedUtf16StringIsKept()
+        {
+            // Two keys and 4 trailing bytes; a field limit of 1 stops after the first key.
+            Action<BinaryWriter> keys = w => w.Write(new byte[2 * 27 + 4]);
+            Assert.Equal(new[] { 0, 1 }, Struct("RichCurveKey", -1, keys).TheStats.Where(x => x.Value4 != null).Select(x => x.Index));
+            Assert.Single(Struct("RichCurveKey", 1, keys).TheStats);
+
+            // A UTF-16 string of 4 chars and its null, cut after "Ab".
+            StructItem cut = Struct("Root", -1, w => { w.Write(1); w.Write(0); w.Write(2); w.Write(0); w.Write(new byte[9]); w.Write(-5); w.Write(System.Text.Encoding.Unicode.GetBytes("Ab")); });
+            Assert.Equal("Ab", cut.TheStats[0].Value);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]

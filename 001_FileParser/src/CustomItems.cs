@@ -97,8 +97,6 @@ namespace FileParser
                         continue;
                     case "RichCurveKey":
                         // Reads 3 raw bytes and then two groups of three floats, 27 bytes in all.
-                        // statQuantity is not advanced here, so every such entry gets the same
-                        // Index.
                         TheStats.Add(new SaveObject
                         {
                             Index = statQuantity,
@@ -110,6 +108,7 @@ namespace FileParser
                             Value2 = (reader.ReadSingle().ToString() + " = " + reader.ReadSingle().ToString() + " = " +
                             reader.ReadSingle().ToString())
                         });
+                        statQuantity++;
                         continue;
                     case "Rotator":
                         TheStats.Add(new SaveObject { Index = statQuantity, PropertyName = SubStruct, PropertyType = SubStruct, Value = (reader.ReadSingle().ToString() + " = " +
@@ -327,7 +326,7 @@ namespace FileParser
                             // 2.
                             if (subLength < 0x00)
                             {
-                                TheStats.Add(new SaveObject { Index = statQuantity, PropertyName = check, PropertyType = subcheck, Value = Encoding.Unicode.GetString(reader.ReadBytes(Available(reader, subLength * -2 - 2)), 0, subLength * -2 - 2) });
+                                TheStats.Add(new SaveObject { Index = statQuantity, PropertyName = check, PropertyType = subcheck, Value = Encoding.Unicode.GetString(reader.ReadBytes(Available(reader, subLength * -2 - 2))) });
                                 reader.ReadBytes(2);
                             }
                             else
