@@ -1,6 +1,8 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Text;
 using FileParser;
 using Xunit;
 
@@ -61,7 +63,7 @@ namespace Tests
 
         static StructItem Struct(string kind, int statCount, Action<BinaryWriter> write)
         {
-            var header = new System.ComponentModel.BindingList<HeaderItem> { new HeaderItem(kind, 0), new HeaderItem("Name", 0), new HeaderItem("StrProperty", 0) };
+            var header = new BindingList<HeaderItem> { new HeaderItem(kind, 0), new HeaderItem("Name", 0), new HeaderItem("StrProperty", 0) };
             var ms = new MemoryStream();
             write(new BinaryWriter(ms));
             ms.Position = 0;
@@ -77,7 +79,7 @@ namespace Tests
             Assert.Single(Struct("RichCurveKey", 1, keys).TheStats);
 
             // A UTF-16 string of 4 chars and its null, cut after "Ab".
-            StructItem cut = Struct("Root", -1, w => { w.Write(1); w.Write(0); w.Write(2); w.Write(0); w.Write(new byte[9]); w.Write(-5); w.Write(System.Text.Encoding.Unicode.GetBytes("Ab")); });
+            StructItem cut = Struct("Root", -1, w => { w.Write(1); w.Write(0); w.Write(2); w.Write(0); w.Write(new byte[9]); w.Write(-5); w.Write(Encoding.Unicode.GetBytes("Ab")); });
             Assert.Equal("Ab", cut.TheStats[0].Value);
         }
 
