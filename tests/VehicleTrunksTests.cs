@@ -18,7 +18,7 @@ namespace Tests
     {
         static readonly DirectoryInfo Output = new DirectoryInfo(AppContext.BaseDirectory);
         static readonly string Root = Output.Parent.Parent.Parent.Parent.FullName;
-        static readonly string Exe = Path.Combine(Root, "002_VehicleTrunks", "bin", Output.Parent.Name, "net48", "Vehicle_Trunks.exe");
+        static readonly string Exe = Path.Combine(Root, "Vehicle_Trunks", "bin", Output.Parent.Name, "net48", "Vehicle_Trunks.exe");
 
         readonly string Home = Directory.CreateTempSubdirectory("trunks-home").FullName;
         readonly string Work = Directory.CreateTempSubdirectory("trunks-work").FullName;
