@@ -25,20 +25,19 @@ namespace FileParser
         public int Q { get; set; }
 
         /// <summary>
-        /// Arguments map out of order: h goes to Length, i to Start, and r and s to Negative and
-        /// Unknown3. ReadFile uses Start and Length to copy content.
+        /// ReadFile uses Start and Length to copy content.
         /// </summary>
-        public CategoryItem(int a, int b, int c, int d, int e, int f, int g, int h, int i, int j, int k, int l, int m, int n, int o, int p, int q, int r, int s)
+        public CategoryItem(int neg1, int neg2, int pos1, int pos2, int unknown1, int type, int unknown2, int length, int start, int j, int k, int l, int m, int n, int o, int p, int q, int negative, int unknown3)
         {
-            this.Neg1 = a;
-            this.Neg2 = b;
-            this.Pos1 = c;
-            this.Pos2 = d;
-            this.Unknown1 = e;
-            this.Type = f;
-            this.Unknown2 = g;
-            this.Length = h;
-            this.Start = i;
+            this.Neg1 = neg1;
+            this.Neg2 = neg2;
+            this.Pos1 = pos1;
+            this.Pos2 = pos2;
+            this.Unknown1 = unknown1;
+            this.Type = type;
+            this.Unknown2 = unknown2;
+            this.Length = length;
+            this.Start = start;
             this.J = j;
             this.K = k;
             this.L = l;
@@ -47,8 +46,8 @@ namespace FileParser
             this.O = o;
             this.P = p;
             this.Q = q;
-            this.Negative = r;
-            this.Unknown3 = s;
+            this.Negative = negative;
+            this.Unknown3 = unknown3;
         }
     }
 }

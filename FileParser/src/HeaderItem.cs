@@ -10,10 +10,10 @@ namespace FileParser
         public string String { get; set; }
         public uint Code { get; set; }
 
-        public HeaderItem(string a, uint b)
+        public HeaderItem(string name, uint code)
         {
-            this.String = a;
-            this.Code = b;
+            this.String = name;
+            this.Code = code;
         }
     }
 }

@@ -11,18 +11,17 @@ namespace FileParser
         public int D { get; set; }
 
         /// <summary>
-        /// Arguments map out of order: c goes to Class, e to Link and f to Connection. TableItem
-        /// follows Connection into the name table.
+        /// TableItem follows Connection into the name table.
         /// </summary>
-        public LinkedItem(int a, int b, int c, int d, int e, int f, int g)
+        public LinkedItem(int @base, int b, int @class, int d, int link, int connection, int numeric)
         {
-            this.Base = a;
+            this.Base = @base;
             this.B = b;
-            this.Class = c;
+            this.Class = @class;
             this.D = d;
-            this.Link = e;
-            this.Connection = f;
-            this.Numeric = g;
+            this.Link = link;
+            this.Connection = connection;
+            this.Numeric = numeric;
         }
     }
 }
