@@ -105,8 +105,8 @@ namespace FileParser
 
                                     // A positive value is kept as a category link; zero or
                                     // negative stores TheType 0.
-                                    int? pointm = reader.ReadInt32();
-                                    TheStats.Add(new SaveObject { Index = subcount, PropertyName = arrayname, PropertyType = arraytype, Change = pointm, Value = ((pointm) > 0) ? "LINK TO CATEGORY" : null, TheType = (pointm > 0) ? pointm.Value : 0 });
+                                    int pointm = reader.ReadInt32();
+                                    TheStats.Add(new SaveObject { Index = subcount, PropertyName = arrayname, PropertyType = arraytype, Change = pointm, Value = ((pointm) > 0) ? "LINK TO CATEGORY" : null, TheType = (pointm > 0) ? pointm : 0 });
                                     break;
                                 case "StrProperty":
 

@@ -37,7 +37,7 @@ namespace FileParser
 
             // The last 4 bytes of the stream are never read as fields; the marker after the loop
             // depends on stopping exactly there.
-            while ((int)reader.BaseStream.Position < endSpace && reader.BaseStream.Position < reader.BaseStream.Length - 4 &&
+            while (reader.BaseStream.Position < endSpace && reader.BaseStream.Position < reader.BaseStream.Length - 4 &&
                 ((statCount == -1 || statQuantity < statCount) && !EndCounter))
             {
                 if (Utils.Debugging)
@@ -196,13 +196,13 @@ namespace FileParser
                     //Stat structure times, find out struct type and how many bytes needed to be read.
                     switch (header[subcheck].String)
                     {
-                        // Header after the type: data length, a zero, an element count, 5 skipped
-                        // bytes, then the element type name. subLength - 4 is passed because the
-                        // element type int was already taken from the data length.
+                        // Header after the type: data length, a zero, the element type name, 5
+                        // skipped bytes, then the element count. subLength - 4 is passed because
+                        // the count int was already taken from the data length.
                         case "ArrayProperty":
                             subLength = reader.ReadInt32();
                             reader.ReadInt32(); //'0'
-                            int countUnknown = reader.ReadInt32(); //Will be '1' for substrings, other for enums.
+                            int countUnknown = reader.ReadInt32(); //Element type name.
                             reader.ReadBytes(5);
                             int subcheck2 = reader.ReadInt32();
                             TheStats.Add(new SaveObject { Index = statQuantity, PropertyName = check, PropertyType = subcheck, Change = countUnknown });
@@ -282,26 +282,25 @@ namespace FileParser
                             }
                             break;
                         case "ObjectProperty":
-                            int? tabCheck;
-                            int headAt;
-                            int? catMetaCheck;
-                            // A field named "RowStruct" starts a table. Its row count and head
-                            // index go to TableItem, which reads the rows straight after, passing
+                            int tabstruct;
+                            int tabCount;
+                            int catMetaCheck;
+                            // A field named "RowStruct" starts a table. Its row struct link and row
+                            // count go to TableItem, which reads the rows straight after, passing
                             // the outer thelength rather than a field length.
                             if (header[check].String == "RowStruct")
                             {
                                 reader.ReadBytes(9);
-                                tabCheck = reader.ReadInt32();
+                                tabstruct = reader.ReadInt32();
                                 reader.ReadInt32();
                                 reader.ReadInt32();
                                 reader.ReadInt32();
-                                headAt = reader.ReadInt32();
+                                tabCount = reader.ReadInt32();
 
-                                // A zero count is stored as null. tabCheck is still passed as a
-                                // value, so TableItem gets a row count of 0.
-                                TheStats.Add(new SaveObject { Index = statQuantity, PropertyName = check, PropertyType = subcheck, Change = (tabCheck != 0 ? tabCheck : (int?)null) });
+                                // A zero link is stored as null.
+                                TheStats.Add(new SaveObject { Index = statQuantity, PropertyName = check, PropertyType = subcheck, Change = (tabstruct != 0 ? tabstruct : (int?)null) });
 
-                                TheSubs.Add(new TableItem(statQuantity, reader, header, thelength, check, tabCheck.Value, headAt));
+                                TheSubs.Add(new TableItem(statQuantity, reader, header, thelength, check, tabstruct, tabCount));
                             }
                             else
                             {
@@ -310,7 +309,7 @@ namespace FileParser
 
                                 // A positive reference is shown as a category link. Zero or
                                 // negative values leave Value null and TheType 0.
-                                TheStats.Add(new SaveObject { Index = statQuantity, PropertyName = check, PropertyType = subcheck, Change = catMetaCheck, Value = ((catMetaCheck > 0) ? ("LINK TO CATEGORY " + catMetaCheck.ToString()) : null), TheType = ((catMetaCheck > 0) ? (int)catMetaCheck : 0) });
+                                TheStats.Add(new SaveObject { Index = statQuantity, PropertyName = check, PropertyType = subcheck, Change = catMetaCheck, Value = ((catMetaCheck > 0) ? ("LINK TO CATEGORY " + catMetaCheck.ToString()) : null), TheType = ((catMetaCheck > 0) ? catMetaCheck : 0) });
                             }
 
                             if (Utils.Debugging)

@@ -40,9 +40,9 @@ namespace FileParser
 
             // True when thelength is not a multiple of 4; 10 bytes give two 4-byte entries and one
             // 2-byte entry.
-            if ((thelength / 4) != ((float)thelength / 4))
+            if (thelength % 4 != 0)
             {
-                TheStats.Add(new SaveObject { PropertyName = arrayname, PropertyType = arrayname, Value = BitConverter.ToString(reader.ReadBytes((int)(((((float)thelength / 4) - (thelength / 4))) * 4))).Replace("-", string.Empty) });
+                TheStats.Add(new SaveObject { PropertyName = arrayname, PropertyType = arrayname, Value = BitConverter.ToString(reader.ReadBytes(thelength % 4)).Replace("-", string.Empty) });
             }
         }
     }
