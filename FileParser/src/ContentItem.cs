@@ -16,27 +16,27 @@ namespace FileParser
         public List<CoreItem> TheSubs { get; set; }
         public List<SaveObject> TheStats { get; set; }
 
-        public ContentItem(int z, byte[] bytes, int b, BindingList<HeaderItem> HeaderArray, string fileName)
+        public ContentItem(int i, byte[] bytes, int cattype, BindingList<HeaderItem> HeaderArray, string fileName)
         {
             this.Bytes = bytes;
             this.TheSubs = new List<CoreItem>();
             this.TheStats = new List<SaveObject>();
             // Index of the "None" name, or -1 if it is missing. It is used as both the name and
             // the struct kind of the root.
-            int a = HeaderArray.IndexOf(HeaderArray.Where(x => x.String == "None").FirstOrDefault());
+            int noneIndex = HeaderArray.IndexOf(HeaderArray.Where(x => x.String == "None").FirstOrDefault());
 
-            switch (b)
+            switch (cattype)
             {
                 case 41:
                 case 9:
                     using (MemoryStream ms = new MemoryStream(bytes))
                     using (BinaryReader Reader = new BinaryReader(ms))
                     {
-                        this.TheSubs.Add(new OneItem(z, Reader, HeaderArray, bytes.Length, a, b));
+                        this.TheSubs.Add(new OneItem(i, Reader, HeaderArray, bytes.Length, noneIndex, cattype));
                     }
                     break;
                 default:
-                    if (b != 1 && b != 0)
+                    if (cattype != 1 && cattype != 0)
                     {
                         using (MemoryStream ms = new MemoryStream(bytes))
                         using (BinaryReader Reader = new BinaryReader(ms))
@@ -45,11 +45,11 @@ namespace FileParser
                             // type, and the content is left with no subs.
                             try
                             {
-                                this.TheSubs.Add(new StructItem(z, Reader, HeaderArray, bytes.Length, a, a, -1, b, false));
+                                this.TheSubs.Add(new StructItem(i, Reader, HeaderArray, bytes.Length, noneIndex, noneIndex, -1, cattype, false));
                             }
                             catch
                             {
-                                File.AppendAllText("Log.txt", fileName + b + "\n\n");
+                                File.AppendAllText("Log.txt", fileName + cattype + "\n\n");
                             }
                         }
                     }
@@ -58,7 +58,7 @@ namespace FileParser
                         using (MemoryStream ms = new MemoryStream(bytes))
                         using (BinaryReader Reader = new BinaryReader(ms))
                         {
-                            this.TheSubs.Add(new OneItem(z, Reader, HeaderArray, bytes.Length, a, b));
+                            this.TheSubs.Add(new OneItem(i, Reader, HeaderArray, bytes.Length, noneIndex, cattype));
                         }
                     }
 
