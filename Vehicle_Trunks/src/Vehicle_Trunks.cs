@@ -103,9 +103,7 @@ namespace Vehicle_Trunks
 
         static void cycleFiles(string dir)
         {
-            string origin;
-
-            origin = DirChoice + "Cooked\\WindowsNoEditor\\StateOfDecay2\\Content\\Art\\Driveables\\";
+            string origin = DirChoice + "Cooked\\WindowsNoEditor\\StateOfDecay2\\Content\\Art\\Driveables\\";
 
             string[] PathArray = Directory.GetDirectories(dir);
             string[] FileArray = Directory.GetFiles(dir).Where(x => x.ToLower().EndsWith(".uasset")).ToArray();
@@ -174,7 +172,7 @@ namespace Vehicle_Trunks
                             else
                                 CoreData.ContentArray[1].TheSubs[0].TheStats[CurStatPosition].Value = trunkSpace;
                         }
-                        BuildFile BF = new BuildFile(CoreData, loadPath);
+                        new BuildFile(CoreData, loadPath);
                     }
                     cancel = false;
                 }
@@ -209,9 +207,7 @@ namespace Vehicle_Trunks
         }
         static void Uninstall(string dir)
         {
-            string origin;
-
-            origin = DirChoice + "Cooked\\WindowsNoEditor\\StateOfDecay2\\Content\\Art\\Driveables\\";
+            string origin = DirChoice + "Cooked\\WindowsNoEditor\\StateOfDecay2\\Content\\Art\\Driveables\\";
 
             string[] PathArray = Directory.GetDirectories(dir);
             string[] FileArray = Directory.GetFiles(dir).Where(x => x.ToLower().EndsWith(".uasset")).ToArray();
