@@ -14,7 +14,7 @@ namespace FileParser
     {
         public BuildFile(ReadFile FileData, string filePath)
         {
-            #region Build Categories
+            #region Names
 
             List<byte> Headers = new List<byte>();
 
@@ -103,7 +103,7 @@ namespace FileParser
 
             for (int i = 0; i < FileData.ContentArray.Count; i++)
             {
-                List<byte> ACCROSS = new List<byte>();
+                List<byte> Content = new List<byte>();
 
                 // Items with parsed sub-properties are re-encoded; otherwise the stored raw bytes
                 // are written back unchanged.
@@ -115,23 +115,23 @@ namespace FileParser
                         // through the struct encoder with the name table.
                         case 9:	case 41:
                         case 0: case 1:
-                            ACCROSS.AddRange(Reverse.OneOutput(FileData.ContentArray[i].TheSubs[0]));
+                            Content.AddRange(Reverse.OneOutput(FileData.ContentArray[i].TheSubs[0]));
                             break;
                         default:
-                            ACCROSS.AddRange(Reverse.StructOutput(FileData.ContentArray[i].TheSubs[0], ReadFile.HeadArray));
+                            Content.AddRange(Reverse.StructOutput(FileData.ContentArray[i].TheSubs[0], ReadFile.HeadArray));
                             break;
                     }
                 }
                 else
                 {
-                    ACCROSS.AddRange(FileData.ContentArray[i].Bytes);
+                    Content.AddRange(FileData.ContentArray[i].Bytes);
                 }
 
-                Contents.Add(ACCROSS);
+                Contents.Add(Content);
             }
 
 
-            #region Updates
+            #region Categories
 
             List<byte> Categories = new List<byte>();
 
@@ -168,31 +168,31 @@ namespace FileParser
 
             // The first 185 bytes of the source file are kept as the header, and only the offset
             // and count fields below are overwritten.
-            byte[] Tester = new byte[185];
+            byte[] FileHeader = new byte[185];
 
-            Buffer.BlockCopy(FileData.Bytes, 0, Tester, 0, 185);
+            Buffer.BlockCopy(FileData.Bytes, 0, FileHeader, 0, 185);
 
             // Each section's end offset is stored, and it equals the start of the next section;
             // this running total must follow the write order below.
             int reported = 185;
 
-            Buffer.BlockCopy(BitConverter.GetBytes(reported + Headers.Count), 0, Tester, 69, 4); // headers
+            Buffer.BlockCopy(BitConverter.GetBytes(reported + Headers.Count), 0, FileHeader, 69, 4); // headers
             reported += Headers.Count;
 
-            Buffer.BlockCopy(BitConverter.GetBytes(reported + Links.Count), 0, Tester, 61, 4); // links
+            Buffer.BlockCopy(BitConverter.GetBytes(reported + Links.Count), 0, FileHeader, 61, 4); // links
             reported += Links.Count;
 
-            Buffer.BlockCopy(BitConverter.GetBytes(reported + Categories.Count), 0, Tester, 73, 4); // categories
+            Buffer.BlockCopy(BitConverter.GetBytes(reported + Categories.Count), 0, FileHeader, 73, 4); // categories
             reported += Categories.Count;
 
-            Buffer.BlockCopy(BitConverter.GetBytes(reported + CatInts.Count), 0, Tester, 81, 4); // int lists
+            Buffer.BlockCopy(BitConverter.GetBytes(reported + CatInts.Count), 0, FileHeader, 81, 4); // int lists
             reported += CatInts.Count;
 
-            Buffer.BlockCopy(BitConverter.GetBytes(reported + Strings.Count), 0, Tester, 165, 4); // text list
+            Buffer.BlockCopy(BitConverter.GetBytes(reported + Strings.Count), 0, FileHeader, 165, 4); // text list
             reported += Strings.Count;
 
             // The extra 4 skips the gap written before the contents.
-            Buffer.BlockCopy(BitConverter.GetBytes(reported + 4), 0, Tester, 24, 4); // assets
+            Buffer.BlockCopy(BitConverter.GetBytes(reported + 4), 0, FileHeader, 24, 4); // assets
             for (int i = 0; i < Contents.Count; i++)
             {
                 reported += Contents[i].Count;
@@ -200,15 +200,15 @@ namespace FileParser
 
             // Points past the last content block and the 4-byte gap, where the trailing value is
             // written.
-            Buffer.BlockCopy(BitConverter.GetBytes(reported + 4), 0, Tester, 169, 4); // string list
+            Buffer.BlockCopy(BitConverter.GetBytes(reported + 4), 0, FileHeader, 169, 4); // trailer
             // Counts must match the tables just written; the category and name counts are each
             // stored twice.
-            Buffer.BlockCopy(BitConverter.GetBytes(ReadFile.HeadArray.Count), 0, Tester, 41, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes(FileData.CatArray.Count), 0, Tester, 57, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes(ReadFile.LinkArray.Count), 0, Tester, 65, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes(FileData.StringArray.Count), 0, Tester, 77, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes(FileData.CatArray.Count), 0, Tester, 109, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes(ReadFile.HeadArray.Count), 0, Tester, 113, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(ReadFile.HeadArray.Count), 0, FileHeader, 41, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(FileData.CatArray.Count), 0, FileHeader, 57, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(ReadFile.LinkArray.Count), 0, FileHeader, 65, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(FileData.StringArray.Count), 0, FileHeader, 77, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(FileData.CatArray.Count), 0, FileHeader, 109, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(ReadFile.HeadArray.Count), 0, FileHeader, 113, 4);
 
             // The folder is cut at the last backslash, so filePath needs at least one; without
             // one, LastIndexOf gives -1 and Remove throws.
@@ -219,7 +219,7 @@ namespace FileParser
 
             using (BinaryWriter writer = new BinaryWriter(File.Open(filePath, FileMode.Create)))
             {
-                writer.Write(Tester);
+                writer.Write(FileHeader);
                 writer.Write(Headers.ToArray());
                 writer.Write(Links.ToArray());
                 writer.Write(Categories.ToArray());
